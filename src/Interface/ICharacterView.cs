@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Interface
+{
+    public interface ICharacterView
+    {
+        Transform BodyPoint { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Interface
+{
+    public interface ICheatCodeReceiver
+    {
+        void HandleCheatCode(string code);
+    }
+}

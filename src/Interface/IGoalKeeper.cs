@@ -1,0 +1,9 @@
+namespace Interface
+{
+    public interface IGoalKeeper
+    {
+        bool TryPickGoalItem(GoalItem target);
+
+        GoalItem TryReturnGoalItem();
+    }
+}

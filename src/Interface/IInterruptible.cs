@@ -1,0 +1,7 @@
+namespace Interface
+{
+    public interface IInterruptible
+    {
+        void Interrupt(int level, string reason);
+    }
+}
