@@ -35,6 +35,7 @@ public class Game : MonoBehaviour
         // Requires exactly one object tagged "UI" that carries a UIManager, or Awake throws.
         UIManager = GameObject.FindGameObjectWithTag("UI").GetComponent<UIManager>();
         CoroutineHelper = GetComponentInChildren<CoroutineHelper>();
+        CoroutineHelper.Run(PoolManager.Init());
         PlayerAction = new CustomPlayerAction();
     }
 
