@@ -127,6 +127,7 @@ public static class Scenes
         barrelHealth.health = 30;
         barrelHealth.healthBarY = 1.5f;
         var barrelMovement = barrel.AddComponent<EntityMovement>();
+        barrelMovement.allowKnockback = true;
         barrelMovement.controller = barrel.AddComponent<CharacterController>();
         var explosion = barrel.AddComponent<EntityExplosion>();
         explosion.explodeTrigger = EntityExplosion.ExplodeTriggerType.Death;

@@ -47,9 +47,9 @@ public static class Level
     public static EntityHealth Barrel => One<EntityHealth>();
 
     /// <summary>
-    /// Puts an object where the test needs it, relative to the player.
+    /// Puts an object where the test needs it: the given distance in front of the player.
     /// </summary>
-    public static void Place(Component target, float x, float z) => target.transform.position = Player.transform.position + new Vector3(x, 0, z);
+    public static void Place(Component target, float ahead) => target.transform.position = Player.transform.position + Player.transform.forward * ahead;
 
     private static void OnLog(string message, string trace, LogType type)
     {
