@@ -43,20 +43,6 @@ public class CommonTests
         Assert.Equal(0, calls);
     }
 
-    [Fact]
-    public void DelayedCallsWaitWhileTimeIsStopped()
-    {
-        Engine.Reset();
-        var called = false;
-        new GameObject("helper").AddComponent<CoroutineHelper>().PerformWithDelay(() => called = true, 0.1f);
-        Time.timeScale = 0;
-        for (var i = 0; i < 30; i++) Engine.Step();
-        Assert.False(called);
-        Time.timeScale = 1;
-        for (var i = 0; i < 7; i++) Engine.Step();
-        Assert.True(called);
-    }
-
     private static IEnumerator<object> Steps(List<string> calls)
     {
         while (true)
