@@ -77,10 +77,10 @@ namespace UnityEngine
         public void SetActive(bool value)
         {
             if (_active == value) return;
-            var before = Engine.Behaviours(this, true).ToList();
+            var wereActive = value ? null : Engine.Behaviours(this, true).ToList();
             _active = value;
             if (value) Engine.Activate(this);
-            else Engine.Deactivate(before);
+            else Engine.Deactivate(wereActive);
         }
 
         internal void SetActiveSilently(bool value) => _active = value;
