@@ -35,12 +35,16 @@ public class AudioManager : MonoBehaviour
         }
 
         // If the same name is requested again before this load finishes, a second load starts; the
-        // check below keeps only the first result in the cache.
+        // check below keeps only the first result in the cache and releases the second.
         Addressables.LoadAssetAsync<AudioClip>($"sfx/{clipName}.{suffix}").Completed += op =>
         {
             if (!_cachedSfxClips.ContainsKey(clipName))
             {
                 _cachedSfxClips.Add(clipName, op.Result);
+            }
+            else
+            {
+                Addressables.Release(op.Result);
             }
 
             PlaySfxAudio(op.Result);

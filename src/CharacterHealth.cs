@@ -51,11 +51,11 @@ public class CharacterHealth : MonoBehaviour, IInterruptible, IDamageable, IHeal
     }
 
     /// <summary>
-    /// There is no IsDead check, so damage after death raises OnDeathEvent and runs SetDead again.
+    /// Ignored once dead, so a kept character dies only once.
     /// </summary>
     public void TakeDamage(int value)
     {
-        if (Invincible)
+        if (Invincible || IsDead)
             return;
 
         CurrentHealth -= value;

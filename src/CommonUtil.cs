@@ -12,8 +12,8 @@ public static class CommonUtil
 
     public static bool ContainsLayer(this LayerMask mask, int layer)
     {
-        // Only layers 0 to 31 are meaningful.
-        return ((1 << layer) & mask) > 0;
+        // Only layers 0 to 31 are meaningful; layer 31's bit is the sign bit.
+        return ((1 << layer) & mask) != 0;
     }
     
     public static string FormatRecord(float record)

@@ -157,9 +157,8 @@ public class EnemyController : MonoBehaviour
 
     private void TickRoam()
     {
-        // Counts ticks: each adds about one, so wanderTimer is a number of ticks, e.g. 30 is about
-        // 3 s.
-        _wanderingTimer += Time.deltaTime / EnemyTickDuration;
+        // Counts ticks: each adds one, so wanderTimer is a number of ticks, e.g. 30 is 3 s.
+        _wanderingTimer++;
         if (_wanderingTimer >= wanderTimer)
         {
             var newPos = RandomNavSphere(transform.position, wanderRadius, -1);
@@ -172,9 +171,9 @@ public class EnemyController : MonoBehaviour
     {
         var randDirection = Random.insideUnitSphere * dist;
         randDirection += origin;
-        // If sampling fails, navHit.position holds no valid point and the destination is
-        // undefined.
-        NavMesh.SamplePosition(randDirection, out var navHit, dist, layer);
+        // If sampling fails, navHit.position holds no valid point, so the enemy stays where it is.
+        if (!NavMesh.SamplePosition(randDirection, out var navHit, dist, layer))
+            return origin;
 
         return navHit.position;
     }

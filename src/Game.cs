@@ -7,9 +7,10 @@ using Common.Coroutine;
 using Managers;
 
 /// <summary>
-/// Builds the shared managers in Awake so other components can read them from their own Start or
-/// later.
+/// Builds the shared managers in Awake, before every other script's Awake, so other components can
+/// read them from their own Awake or later.
 /// </summary>
+[DefaultExecutionOrder(-100)]
 public class Game : MonoBehaviour
 {
     public static EventBus EventBus { get; private set; }

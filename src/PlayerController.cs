@@ -30,9 +30,9 @@ public class PlayerController : MonoBehaviour, ICheatCodeReceiver
     }
 
     /// <summary>
-    /// Input is read on the physics step to match CharacterMovement's velocity sampling.
+    /// Input is read every frame, since presses last one frame.
     /// </summary>
-    private void FixedUpdate()
+    private void Update()
     {
         if (CheckIfCanControl())
         {
@@ -43,9 +43,9 @@ public class PlayerController : MonoBehaviour, ICheatCodeReceiver
 
     private void HandleInputEvent(CustomPlayerAction _action)
     {
-        // Move runs each step; dash, ability and heavy attack are exclusive, with the ability
+        // Move runs each frame; dash, ability and heavy attack are exclusive, with the ability
         // first.
-        movement.Move(_action.Move.LastValue);
+        movement.Move(_action.Move.Value);
 
         if (_action.AbilityAttack.WasPressed)
             combat.AbilityAttack();

@@ -73,7 +73,6 @@ namespace InControl
         }
 
         public Vector2 Value => Read(false);
-        public Vector2 LastValue => Read(true);
 
         private Vector2 Read(bool frameBefore) => new Vector2(Axis(_right, _left, frameBefore), Axis(_up, _down, frameBefore));
 

@@ -83,6 +83,23 @@ public class CommonTests
         Assert.Equal(new[] { "once" }, calls);
         bus.Publish(GameEventType.PLAYER_ADDED);
         Assert.Equal(new[] { "once", "late" }, calls);
+
+        calls.Clear();
+        var nested = false;
+        void Again(object[] args)
+        {
+            calls.Add("again");
+            if (nested) return;
+            nested = true;
+            bus.Subscribe(GameEventType.HEALTH_ADDED, Late);
+            bus.Publish(GameEventType.HEALTH_ADDED);
+        }
+
+        bus.Subscribe(GameEventType.HEALTH_ADDED, Again);
+        bus.Publish(GameEventType.HEALTH_ADDED);
+        Assert.Equal(new[] { "again", "again" }, calls);
+        bus.Publish(GameEventType.HEALTH_ADDED);
+        Assert.Equal(new[] { "again", "again", "again", "late" }, calls);
     }
 
     [Fact]

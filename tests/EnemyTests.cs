@@ -58,6 +58,37 @@ public class EnemyTests
     }
 
     [Fact]
+    public void EliteCastSpendsAChargeAndEachProjectileExplodesOnArrival()
+    {
+        Level.AfterCutscene();
+        var combat = Spawn("Enemy_Elite", 15).GetComponent<CharacterCombat>();
+        Level.Play("wait 30");
+        Assert.Equal(3, combat.CurrentAbilityCharge);
+        combat.AbilityAttack();
+        Assert.Equal(2, combat.CurrentAbilityCharge);
+
+        Level.Play("wait 90");
+        Level.Sounds.Clear();
+        combat.ability.Activate();
+        Level.Play("wait 10");
+        combat.ability.Activate();
+        Level.Play("wait 90");
+        Assert.Equal(2, Level.Sounds.Count(s => s == "explosion"));
+        Assert.DoesNotContain(Level.All<Transform>(), t => t.name == "Projectile");
+    }
+
+    [Fact]
+    public void EnemyOutOfRangeWandersToANewPointEveryThirtyTicks()
+    {
+        Level.AfterCutscene();
+        var grunt = Spawn("Enemy_Grunt", 15).transform;
+        Level.Play("wait 150");
+        var start = grunt.position;
+        Level.Play("wait 300");
+        Assert.NotEqual(start, grunt.position);
+    }
+
+    [Fact]
     public void EnemiesStandStillOnceTheLevelHasEnded()
     {
         Level.AfterCutscene();

@@ -1,8 +1,10 @@
 using System.Linq;
+using System.Reflection;
 using Cinemachine;
 using Entity;
 using UI;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class PlayerTests
@@ -34,6 +36,25 @@ public class PlayerTests
         Assert.Equal(3, Level.Sounds.Count(s => s == "dash"));
         Level.Play("wait 60");
         Assert.Equal(1, Lit(dash.hasChargeColor, dash.charge1, dash.charge2, dash.charge3));
+    }
+
+    [Fact]
+    public void PressesAreTakenAtAFrameRateAboveThePhysicsRate()
+    {
+        Level.AfterCutscene();
+        Application.targetFrameRate = 120;
+        var movement = Level.Player.movement;
+        try
+        {
+            Level.Play("l");
+            Assert.True(movement.IsDashing);
+            Level.Play("wait 40", "l");
+            Assert.True(movement.IsDashing);
+        }
+        finally
+        {
+            Application.targetFrameRate = 60;
+        }
     }
 
     [Fact]
@@ -118,6 +139,33 @@ public class PlayerTests
         Assert.Contains("death", Level.Sounds);
         Assert.True(enemy == null);
         Assert.Equal(bars - 1, Level.All<HealthBarWidget>().Length);
+
+        player.health.destroyMode = CharacterHealth.DestroyMode.Keep;
+        player.health.TakeDamage(100);
+        player.health.TakeDamage(10);
+        Assert.Equal(-25, player.health.CurrentHealth);
+        Assert.Equal(2, Level.Sounds.Count(s => s == "death"));
+    }
+
+    [Fact]
+    public void HealthBarsFollowEntitiesWhenThePanelIsBuiltBeforeTheGame()
+    {
+        Level.Load("Start");
+        EntityHealthPanel early = null;
+        SceneManager.AddScene("Panel first", () =>
+        {
+            early = new GameObject("Early").AddComponent<EntityHealthPanel>();
+            early.root = early.gameObject;
+            typeof(Scenes).GetMethod("BuildLevel", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            early.healthBarPrefab = GameObject.FindGameObjectWithTag("UI").GetComponent<UIManager>().entityHealthPanel.healthBarPrefab;
+        });
+        SceneManager.LoadScene("Panel first");
+        Engine.Step();
+        Engine.Step();
+        var ui = Level.One<UIManager>().entityHealthPanel.root.transform;
+        var bars = Level.All<HealthBarWidget>();
+        Assert.NotEqual(0, bars.Count(b => b.transform.parent == ui));
+        Assert.Equal(bars.Count(b => b.transform.parent == ui), bars.Count(b => b.transform.parent == early.transform));
     }
 
     [Fact]

@@ -4,6 +4,7 @@ using System.Linq;
 using Managers;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class StartTests
@@ -77,5 +78,11 @@ public class StartTests
 
         Assert.Throws<SystemException>(() => Game.PoolManager.GetGameObject("Unknown", Vector3.zero));
         Assert.Throws<SystemException>(() => Game.PoolManager.FreeGameObject(new GameObject("stranger")));
+
+        Game.PoolManager.FreeGameObject(first);
+        var taken = Game.PoolManager.GetGameObject("Projectile", Vector3.zero);
+        SceneManager.LoadScene("Start");
+        Engine.Step();
+        Assert.True(taken == null);
     }
 }

@@ -55,15 +55,17 @@ namespace Common
                 return;
             }
 
+            // A publish from inside a listener leaves the flag set and the queue to the outer one.
+            var wasPublishing = publishing;
             publishing = true;
             foreach (var listener in listeners)
             {
                 listener.Invoke(parameters);
             }
 
-            publishing = false;
+            publishing = wasPublishing;
 
-            if (listenersToBeChanged.Count == 0)
+            if (publishing || listenersToBeChanged.Count == 0)
             {
                 return;
             }

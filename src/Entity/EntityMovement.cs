@@ -39,6 +39,8 @@ namespace Entity
         private void OnDisable()
         {
             StopAllCoroutines();
+            // The stopped knockback never reaches its end, so a later one is allowed again.
+            _isKnockingBack = false;
         }
 
         private IEnumerator KnockBackRoutine(Vector3 direction, int distance)

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
+using UnityEngine.SceneManagement;
 
 namespace Managers
 {
@@ -116,6 +117,9 @@ namespace Managers
             {
                 // An empty stack creates a new instance, so a pool has no size cap.
                 var obj = freeInstances.Count > 0 ? freeInstances.Pop() : GameObject.Instantiate(originObj);
+                // Leaves the container that survives scene loads, so it goes with the current scene.
+                obj.transform.SetParent(null);
+                SceneManager.MoveGameObjectToScene(obj, SceneManager.GetActiveScene());
                 obj.transform.position = pos;
                 obj.transform.rotation = Quaternion.identity;
                 obj.SetActive(true);

@@ -339,12 +339,15 @@ namespace UnityEngine
                 loading = false;
             }
 
-            foreach (var go in objects.Skip(first).ToList())
+            // Awake runs in script execution order, then in creation order.
+            foreach (var component in objects.Skip(first).SelectMany(o => o.components).OrderBy(ExecutionOrder).ToList())
             {
-                if (!go.activeInHierarchy) continue;
-                foreach (var component in go.components.ToList()) Awake(component);
+                if (component.gameObject.activeInHierarchy) Awake(component);
             }
         }
+
+        private static int ExecutionOrder(Component component) =>
+            component.GetType().GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0;
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -502,5 +505,16 @@ namespace UnityEngine.SceneManagement
         public static void AddScene(string sceneName, System.Action build) => Engine.Scenes[sceneName] = build;
 
         public static void LoadScene(string sceneName) => Engine.pendingScene = sceneName;
+
+        public static Scene GetActiveScene() => default;
+
+        /// <summary>
+        /// One scene is loaded at a time, so a root object moved to it is no longer kept across loads.
+        /// </summary>
+        public static void MoveGameObjectToScene(GameObject go, Scene scene) => go.kept = false;
+    }
+
+    public struct Scene
+    {
     }
 }

@@ -230,6 +230,8 @@ namespace UnityEngine
         {
             var worldPosition = position;
             var worldRotation = rotation;
+            // As in the engine, an object taken out of its hierarchy stays in that hierarchy's scene.
+            if (newParent == null) gameObject.kept = Root.gameObject.kept;
             Attach(newParent);
             position = worldPosition;
             rotation = worldRotation;
@@ -249,6 +251,14 @@ namespace UnityEngine
         internal readonly Type type;
 
         public RequireComponent(Type requiredComponent) => type = requiredComponent;
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class DefaultExecutionOrder : Attribute
+    {
+        public DefaultExecutionOrder(int order) => this.order = order;
+
+        public int order { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

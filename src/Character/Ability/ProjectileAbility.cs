@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using DG.Tweening;
 using Interface;
 using UnityEngine;
@@ -19,7 +20,7 @@ namespace Character.Ability
         public int flySpeed = 15;
         
         private CharacterCombat _combat;
-        private GameObject _spawnedProjectile;
+        private readonly List<GameObject> _spawnedProjectiles = new List<GameObject>();
 
         public override void Setup(GameObject source, LayerMask attackLayer)
         {
@@ -29,9 +30,8 @@ namespace Character.Ability
 
         public override int TryCastAbility(int charge, out bool success)
         {
-            // The base result is not returned, so callers get back the charge they passed in.
-            // Success and cooldown still follow the base rules.
-            base.TryCastAbility(charge, out success);
+            // Charge, success and cooldown follow the base rules.
+            charge = base.TryCastAbility(charge, out success);
             
             // Look towards lockin target
             if (_combat.CurrentLockTarget != null)
@@ -56,10 +56,11 @@ namespace Character.Ability
                 return;
             }
 
-            _spawnedProjectile = Object.Instantiate(projectilePrefab, _combat.holdWeaponPoint.position, Quaternion.identity);
+            var projectile = Object.Instantiate(projectilePrefab, _combat.holdWeaponPoint.position, Quaternion.identity);
+            _spawnedProjectiles.Add(projectile);
 
             var bodyPos = chara.BodyPoint.position;
-            var lookDir = bodyPos - _spawnedProjectile.transform.position;
+            var lookDir = bodyPos - projectile.transform.position;
             source.transform.rotation = Quaternion.LookRotation(lookDir);
             var distance = lookDir.magnitude;
             // The floor of 0.1 keeps the duration above zero. For example, 30 units at speed 15
@@ -68,28 +69,29 @@ namespace Character.Ability
             var time = distance / flySpeed;
             // The end point is fixed at launch, so the projectile does not follow a moving target.
             // The linear ease keeps its speed constant.
-            _spawnedProjectile.transform.DOMove(bodyPos, time)
+            // Each projectile explodes on its own arrival, so several can be in flight.
+            projectile.transform.DOMove(bodyPos, time)
                 .SetEase(Ease.Linear)
-                .onComplete += OnFlyCompleted;
+                .onComplete += () => OnFlyCompleted(projectile);
             Game.SoundManager.PlaySfxAudio("projectile", "wav");
         }
 
-        private void OnFlyCompleted()
+        private void OnFlyCompleted(GameObject projectile)
         {
             // Null when the projectile was already removed before the tween finished.
-            if (_spawnedProjectile == null)
+            if (projectile == null)
             {
                 return;
             }
 
-            Object.Instantiate(explosionPrefab, _spawnedProjectile.transform.position, Quaternion.identity);
+            Object.Instantiate(explosionPrefab, projectile.transform.position, Quaternion.identity);
             Game.SoundManager.PlaySfxAudio("explosion", "wav");
-            var targets = Physics.OverlapSphere(_spawnedProjectile.transform.position, blastRange, attackLayer);
+            var targets = Physics.OverlapSphere(projectile.transform.position, blastRange, attackLayer);
             foreach (var target in targets)
             {
                 ApplyExplosion(target.gameObject);
             }
-            RemoveProjectile();
+            RemoveProjectile(projectile);
         }
 
         private void ApplyExplosion(GameObject target)
@@ -110,22 +112,25 @@ namespace Character.Ability
             }
         }
 
-        private void RemoveProjectile()
+        private void RemoveProjectile(GameObject projectile)
         {
-            if (_spawnedProjectile != null)
+            _spawnedProjectiles.Remove(projectile);
+            if (projectile != null)
             {
                 // Kills the tween first so it no longer drives the transform that is about to be
                 // destroyed.
-                _spawnedProjectile.transform.DOKill();
-                Object.Destroy(_spawnedProjectile);
-                _spawnedProjectile = null;
+                projectile.transform.DOKill();
+                Object.Destroy(projectile);
             }
         }
 
         public override void Dispose()
         {
             base.Dispose();
-            RemoveProjectile();
+            foreach (var projectile in _spawnedProjectiles.ToArray())
+            {
+                RemoveProjectile(projectile);
+            }
         }
     }
 }
