@@ -72,11 +72,9 @@ namespace InControl
             _up = up;
         }
 
-        public Vector2 Value => Read(false);
+        public Vector2 Value => new Vector2(Axis(_right, _left), Axis(_up, _down));
 
-        private Vector2 Read(bool frameBefore) => new Vector2(Axis(_right, _left, frameBefore), Axis(_up, _down, frameBefore));
-
-        private static float Axis(PlayerAction positive, PlayerAction negative, bool frameBefore) =>
-            (positive.Pressed(frameBefore) ? 1 : 0) - (negative.Pressed(frameBefore) ? 1 : 0);
+        private static float Axis(PlayerAction positive, PlayerAction negative) =>
+            (positive.IsPressed ? 1 : 0) - (negative.IsPressed ? 1 : 0);
     }
 }
