@@ -39,7 +39,7 @@ public class EnemySpawnPoint : MonoBehaviour
 
     private IEnumerator Start()
     {
-        var fistTime = true;
+        var firstTime = true;
         // The first spawn happens at once; each later spawn waits EnemySpawnTimeGap seconds first.
         while (enabled)
         {
@@ -50,12 +50,12 @@ public class EnemySpawnPoint : MonoBehaviour
             }
             else
             {
-                if (!fistTime)
+                if (!firstTime)
                 {
                     yield return new WaitForSeconds(EnemySpawnTimeGap);
                 }
 
-                fistTime = false;
+                firstTime = false;
 
                 // The count goes up before the async load, so loads still in progress also count
                 // toward the cap.

@@ -15,14 +15,14 @@ namespace Character.Ability
         public int blastDamage;
         public int blastKnockback;
 
-        private CharacterMovement _movment;
+        private CharacterMovement _movement;
 
         public Vector3 AimDirection => source.transform.forward;
 
         public override void Setup(GameObject source, LayerMask attackLayer)
         {
             base.Setup(source, attackLayer);
-            _movment = source.GetComponent<CharacterMovement>();
+            _movement = source.GetComponent<CharacterMovement>();
         }
 
         public override void Activate()
@@ -43,7 +43,7 @@ namespace Character.Ability
         private void ApplyExplosion(GameObject target)
         {
             // An angle of 90 allows a 180° arc, covering everything not behind the caster.
-            if (!IsTargetWithInAngle(target.transform, 90))
+            if (!IsTargetWithinAngle(target.transform, 90))
             {
                 return;
             }
@@ -64,7 +64,7 @@ namespace Character.Ability
             }
         }
 
-        private bool IsTargetWithInAngle(Transform target, float angle)
+        private bool IsTargetWithinAngle(Transform target, float angle)
         {
             var targetPos = target.position;
             // Both positions are flattened to the same height before the angle is measured.
