@@ -3,11 +3,7 @@ using UnityEngine;
 
 public class CharacterAnimation : MonoBehaviour, IInterruptible, ICharacterView
 {
-    /// <summary>
-    /// The parameter name says "is_walking"; the value is a bool driven by speed, not a float
-    /// speed.
-    /// </summary>
-    private static readonly int MoveSpeed = Animator.StringToHash("is_walking");
+    private static readonly int IsWalking = Animator.StringToHash("is_walking");
     private static readonly int Grounded = Animator.StringToHash("grounded");
     private static readonly int AbilityAttack = Animator.StringToHash("ability_attack");
     private static readonly int HeavyAttack = Animator.StringToHash("heavy_attack");
@@ -64,7 +60,7 @@ public class CharacterAnimation : MonoBehaviour, IInterruptible, ICharacterView
     {
         // Speeds up to 0.01 units per second count as standing still, so jitter in the sampled
         // velocity does not flicker the walk animation.
-        animator.SetBool(MoveSpeed, movement.CurrentVelocity.magnitude > 0.01f);
+        animator.SetBool(IsWalking, movement.CurrentVelocity.magnitude > 0.01f);
         animator.SetBool(Grounded, movement.IsGrounded);
     }
 
