@@ -36,23 +36,22 @@ public class PlayerController : MonoBehaviour, ICheatCodeReceiver
     {
         if (CheckIfCanControl())
         {
-            var action = Game.PlayerAction;
-            HandleInputEvent(action);
+            HandleInputEvent(Game.PlayerAction);
         }
     }
 
-    private void HandleInputEvent(CustomPlayerAction _action)
+    private void HandleInputEvent(CustomPlayerAction action)
     {
         // Move runs each frame; dash, ability and heavy attack are exclusive, with the ability
         // first.
-        movement.Move(_action.Move.Value);
+        movement.Move(action.Move.Value);
 
-        if (_action.AbilityAttack.WasPressed)
+        if (action.AbilityAttack.WasPressed)
             combat.AbilityAttack();
-        else if (_action.HeavyAttack.WasPressed)
+        else if (action.HeavyAttack.WasPressed)
             combat.HeavyAttack();
-        else if (_action.Dash.WasPressed)
-            movement.Dash(_action.Move.Value);
+        else if (action.Dash.WasPressed)
+            movement.Dash(action.Move.Value);
     }
 
     public void HandleCheatCode(string code)

@@ -1,6 +1,5 @@
 using Cutscene;
 using Interface;
-using Platform.Input;
 using UnityEngine;
 
 public class UIManager : MonoBehaviour
@@ -11,7 +10,6 @@ public class UIManager : MonoBehaviour
     public LosePanel losePanel;
     public WinPanel windPanel;
 
-    private CustomPlayerAction _cachedAction;
     private CutsceneManager _cutsceneManagerCache;
 
     private void Awake() => _cutsceneManagerCache = Game.CutsceneManager;
@@ -27,8 +25,7 @@ public class UIManager : MonoBehaviour
             return;
         }
 
-        _cachedAction = Game.PlayerAction;
-        if (_cachedAction.Pause.WasPressed)
+        if (Game.PlayerAction.Pause.WasPressed)
         {
             if (pausePanel.root.activeSelf)
             {
