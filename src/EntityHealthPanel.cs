@@ -28,17 +28,17 @@ public class EntityHealthPanel : MonoBehaviour
 
     private void OnHealthAdded(object[] param)
     {
-        var panel = param[0] as IHealthHUD;
-        var hudObj = Instantiate(healthBarPrefab, root.transform).GetComponent<HealthBarWidget>();
-        hudObj.Setup(panel.gameObject, panel);
+        var health = param[0] as IHealthHUD;
+        var widget = Instantiate(healthBarPrefab, root.transform).GetComponent<HealthBarWidget>();
+        widget.Setup(health.gameObject, health);
         // Adding the same GameObject twice throws, because Dictionary.Add rejects duplicate keys.
-        _healthBarWidgets.Add(panel.gameObject, hudObj);
+        _healthBarWidgets.Add(health.gameObject, widget);
     }
 
     private void OnHealthRemoved(object[] param)
     {
-        var panel = param[0] as IHealthHUD;
-        if (_healthBarWidgets.TryGetValue(panel.gameObject, out var widget))
+        var health = param[0] as IHealthHUD;
+        if (_healthBarWidgets.TryGetValue(health.gameObject, out var widget))
         {
             // A widget that was already destroyed keeps its entry, because Remove runs only inside
             // this check.
@@ -46,7 +46,7 @@ public class EntityHealthPanel : MonoBehaviour
             {
                 widget.Dispose();
                 Destroy(widget.gameObject);
-                _healthBarWidgets.Remove(panel.gameObject);
+                _healthBarWidgets.Remove(health.gameObject);
             }
         }
     }

@@ -66,15 +66,14 @@ namespace UI
                 // HealthBarY raises the anchor above the target's pivot before it is projected to
                 // screen space.
                 position.y += _health.HealthBarY;
-                var pos = _mainCamera.WorldToScreenPoint(position);
-                transform.position = pos;
+                transform.position = _mainCamera.WorldToScreenPoint(position);
             }
         }
         
         private void OnHealthChanged(int amount)
         {
             // The float cast avoids integer division: 30 of 120 gives 0.25 rather than 0.
-            var percent = (float) _health.CurrentHealth / (float) _health.MaxHealth;
+            var percent = (float) _health.CurrentHealth / _health.MaxHealth;
             fill.fillAmount = percent;
             if (amount == 0)
             {
