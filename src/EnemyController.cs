@@ -161,18 +161,18 @@ public class EnemyController : MonoBehaviour
         _wanderingTimer++;
         if (_wanderingTimer >= wanderTimer)
         {
-            var newPos = RandomNavSphere(transform.position, wanderRadius, -1);
+            var newPos = RandomNavSphere(transform.position, wanderRadius, NavMesh.AllAreas);
             _agent.SetDestination(newPos);
             _wanderingTimer = 0f;
         }
     }
 
-    private Vector3 RandomNavSphere(Vector3 origin, float dist, int layer)
+    private Vector3 RandomNavSphere(Vector3 origin, float dist, int areaMask)
     {
         var randDirection = Random.insideUnitSphere * dist;
         randDirection += origin;
         // If sampling fails, navHit.position holds no valid point, so the enemy stays where it is.
-        if (!NavMesh.SamplePosition(randDirection, out var navHit, dist, layer))
+        if (!NavMesh.SamplePosition(randDirection, out var navHit, dist, areaMask))
             return origin;
 
         return navHit.position;

@@ -33,7 +33,7 @@ namespace Character.Ability
             // Charge, success and cooldown follow the base rules.
             charge = base.TryCastAbility(charge, out success);
             
-            // Look towards lockin target
+            // Looks towards the lock target.
             if (_combat.CurrentLockTarget != null)
             {
                 var lookDir = _combat.CurrentLockTarget.position - source.transform.position;
